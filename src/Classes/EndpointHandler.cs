@@ -16,7 +16,7 @@ namespace PetHealthManager.Classes
     /// </summary>
     public class EndpointHandler
     {
-        private string url = "https://pet.api.example";
+        private string url = Environment.GetEnvironmentVariable("PET_API_URL") ?? "https://pet.api.example";
         private HttpClient client = new();
         public EndpointHandler()
         {
@@ -169,11 +169,26 @@ namespace PetHealthManager.Classes
             return (1, new TotalInfos());
         }
 
-        /// <summary>
-        /// Always returns failure with an empty string; no request is made.
-        /// </summary>
         public async Task<(bool success, string result)> GetProfile()
         {
+            string token = Preferences.Get("token", "");
+            string id = Preferences.Get("id", "");
+
+            try
+            {
+                var response = await client.GetAsync(url + "/v1/profile?user=" + id + "&token=" + token);
+                if (response.IsSuccessStatusCode)
+                {
+                    return (true, await response.Content.ReadAsStringAsync());
+                }
+                var errorstr = JsonSerializer.Deserialize<string>(await response.Content.ReadAsStringAsync()) ?? "";
+                DecideErrorAction(errorstr);
+            }
+            catch (Exception ex)
+            {
+                EndpointHandler handler = new();
+                handler.SendError(ex.Message);
+            }
             return (false, "");
         }
 

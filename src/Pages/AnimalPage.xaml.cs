@@ -43,8 +43,7 @@ public partial class AnimalPage : ContentPage
 	private void btn_weight_Clicked(object sender, EventArgs e)
 	{
 		ResetColors(sender as Button);
-		// The weight list is reloaded on each visit to this tab, so entries saved elsewhere appear
-		// before the grid is shown.
+		// The weight list is filled on the first visit to this tab; saving an entry reloads it.
 		if (this.BindingContext is PetViewModel petview)
 		{
 			petview.UpdateList();
@@ -70,7 +69,20 @@ public partial class AnimalPage : ContentPage
 	{
 		if (this.BindingContext is PetViewModel petview)
 		{
-			petview.UpdateList();
+			petview.Weights.Clear();
+			petview.UpdatePetWeightList(false);
+		}
+	}
+
+	private async void si_deleteWeight_Invoked(object sender, EventArgs e)
+	{
+		if (BindingContext is PetViewModel petview && (sender as SwipeItem)?.BindingContext is WeightConverted weight)
+		{
+			EndpointHandler endpoint = new EndpointHandler();
+			if (await endpoint.DeleteWeight(petview.Pet.Details.Id, weight.Id))
+			{
+				petview.Weights.Remove(weight);
+			}
 		}
 	}
 	/// <summary>

@@ -136,7 +136,8 @@ namespace PetHealthManager.ViewModels
         }
         public void UpdateList()
         {
-            // Fills the list only once; later calls do nothing while Weights holds any item.
+            // Fills the list from Pet.WeightDetails; does nothing while Weights holds any item, so
+            // a caller that wants it reloaded clears it first.
             if( Weights.Count > 0 ) return;
             Task.Run(async () =>
             {
@@ -176,6 +177,7 @@ namespace PetHealthManager.ViewModels
             EndpointHandler handler = new EndpointHandler();
             pet.WeightDetails = await handler.GetWeight(pet.Details.Id, all);
             UpdateDiagram();
+            UpdateList();
         }
 
         /// <summary>
@@ -187,8 +189,8 @@ namespace PetHealthManager.ViewModels
             (bool working, Pet _pet) = await handler.GetPet(petid);
             if (working)
             {
+                _pet.Details.Update();
                 Pet = _pet;
-                Pet.Details.Update();
                 UpdateDiagram();
             }
             // Runs even when loading failed; any value other than "f" picks the second glyph.
@@ -239,6 +241,7 @@ namespace PetHealthManager.ViewModels
                 ShowInfo = false;
             }
             diagram.UpdateDiagram(values);
+            (Max, Min) = diagram.GetMinMaxInt();
         }
 
         private void UpdateDiagram()
