@@ -175,6 +175,8 @@ namespace DeviceHost
                 return;
             }
             page.Handler = Handler<PlainPageHandler>(context);
+            // The screen size: a page learns it as on a phone, through its size allocation.
+            page.Layout(new Rect(0, 0, 360, 640));
             if (page is Shell shell)
             {
                 Attach(((IShellContentController)shell.CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent());
