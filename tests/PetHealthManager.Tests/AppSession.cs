@@ -55,12 +55,18 @@ namespace PetHealthManager.Tests
             var account = Store.Accounts.Single(a => a.Name == name);
             if (signIn)
             {
-                File.WriteAllText(preferences, JsonSerializer.Serialize(new Dictionary<string, string>
-                {
-                    { "token", account.Token }, { "id", account.Id }, { "name", account.Name }, { "mail", account.Mail }
-                }));
+                SignIn(account);
             }
             return account;
+        }
+
+        /// <summary>Stores the account's session on the device, as a sign-in leaves it.</summary>
+        public void SignIn(Account account)
+        {
+            File.WriteAllText(preferences, JsonSerializer.Serialize(new Dictionary<string, string>
+            {
+                { "token", account.Token }, { "id", account.Id }, { "name", account.Name }, { "mail", account.Mail }
+            }));
         }
 
         public StoredPet Pet(Account owner, string name, string gender = "m", int weights = 0)
@@ -75,6 +81,14 @@ namespace PetHealthManager.Tests
                 }
             }
             return pet;
+        }
+
+        /// <summary>Taps the pet on home and waits until its details have loaded.</summary>
+        public void OpenPet(string name)
+        {
+            Shows("\"" + name + "\"");
+            Run("tap " + name);
+            Shows("== " + name, "T-" + name);
         }
 
         /// <summary>Polls the screen until it shows every text, within ten seconds.</summary>

@@ -60,10 +60,9 @@ namespace PetHealthManager.Tests
             var ann = s.Account("Ann", signIn: true);
             s.Pet(ann, "Rex");
             s.Pet(ann, "Mia");
-            s.Account("Bob");
-            s.Start().Shows("Hello Ann", "\"Rex\"", "\"Mia\"");
-            s.Run("tap btn_invite", "type ent_mail bob@example.org", "tap btn_invite");
-            s.Shows("Hello Ann");
+            var bob = s.Account("Bob");
+            s.Store.Invites.Add(new PetApi.StoredInvite { Id = "to-bob", Inviter = ann.Id, Invited = bob.Id });
+            s.Start().Shows("Hello Ann", "\"Rex\"", "\"Mia\"", "You Invited Bob");
             s.Pet(ann, "Tom");
             s.Run("tap rv");
             s.Shows("\"Tom\"", "\"Rex\"", "You Invited Bob");
@@ -74,6 +73,7 @@ namespace PetHealthManager.Tests
         {
             using var s = new AppSession();
             var ann = s.Account("Ann", signIn: true);
+            // The account signs in again elsewhere, which gives it a new token.
             ann.Token = "signed-in-elsewhere";
             s.Start().Shows("== Login");
             Assert.Contains("ALERT Could not load: Token expired", s.Output);
@@ -97,27 +97,26 @@ namespace PetHealthManager.Tests
         }
 
         [Fact]
-        public void Invite_accepted_shares_pets_and_decline_removes_it()
+        public void Invite_by_mail_accepted_shares_pets_and_decline_removes_it()
         {
             using var s = new AppSession();
-            var ann = s.Account("Ann");
-            var bob = s.Account("Bob", signIn: true);
+            var ann = s.Account("Ann", signIn: true);
             s.Pet(ann, "Rex");
+            var bob = s.Account("Bob");
             var cat = s.Account("Cat");
-            s.Start().Shows("Hello Bob");
+            s.Store.Invites.Add(new PetApi.StoredInvite { Id = "from-cat", Inviter = cat.Id, Invited = bob.Id });
+            s.Start().Shows("Hello Ann");
             s.Run("tap btn_invite", "type ent_mail nobody@example.org", "tap btn_invite");
             AppSession.Until(() => s.Output.Contains("ALERT Invite a user: Server Error"));
-            s.Run("type ent_mail cat@example.org", "tap btn_invite");
-            s.Shows("Hello Bob");
-            s.Run("tap rv");
-            s.Shows("You Invited Cat");
-            s.Run("tap ✕");
-            AppSession.Until(() => s.Store.Invites.Count == 0);
-            Assert.DoesNotContain("You Invited", s.Shows("Hello Bob"));
+            s.Run("type ent_mail bob@example.org", "tap btn_invite");
+            s.Shows("Hello Ann");
+            Assert.Contains(s.Store.Invites, i => i.Inviter == ann.Id && i.Invited == bob.Id);
 
-            s.Store.Invites.Add(new PetApi.StoredInvite { Id = "i1", Inviter = ann.Id, Invited = bob.Id });
-            s.Run("tap rv");
-            s.Shows("Invite from Ann");
+            s.SignIn(bob);
+            s.Start().Shows("Invite from Cat", "Invite from Ann");
+            s.Run("tap ✕");
+            AppSession.Until(() => s.Store.Invites.Count == 1);
+            Assert.DoesNotContain("Invite from Cat", s.Shows("Invite from Ann"));
             s.Run("tap btn_accept");
             Assert.DoesNotContain("Invite from", s.Shows("\"Rex\""));
             Assert.Empty(s.Store.Invites);
@@ -129,9 +128,8 @@ namespace PetHealthManager.Tests
             using var s = new AppSession();
             var ann = s.Account("Ann", signIn: true);
             s.Pet(ann, "Rex", gender: "f");
-            s.Start().Shows("\"Rex\"");
-            s.Run("tap Rex");
-            s.Shows("== Rex", "Label \"3\"", "T-Rex", DateTime.Today.AddYears(-3).AddDays(-1).ToString("yyyy-MM-dd"), "\uF221");
+            s.Start().OpenPet("Rex");
+            s.Shows("Label \"3\"", DateTime.Today.AddYears(-3).AddDays(-1).ToString("yyyy-MM-dd"), "\uF221");
         }
 
         [Fact]
@@ -140,9 +138,7 @@ namespace PetHealthManager.Tests
             using var s = new AppSession();
             var ann = s.Account("Ann", signIn: true);
             s.Pet(ann, "Rex", weights: 250);
-            s.Start().Shows("\"Rex\"");
-            s.Run("tap Rex");
-            s.Shows("== Rex");
+            s.Start().OpenPet("Rex");
             s.Run("tap btn_weight");
             s.Shows("30 points", "#l_max \"250\"", "#l_min \"221\"", "\"221\"");
             Assert.DoesNotContain("Too many values", s.Device.Show());
@@ -169,9 +165,7 @@ namespace PetHealthManager.Tests
             using var s = new AppSession();
             var ann = s.Account("Ann", signIn: true);
             s.Pet(ann, "Rex", weights: 2);
-            s.Start().Shows("\"Rex\"");
-            s.Run("tap Rex");
-            s.Shows("== Rex");
+            s.Start().OpenPet("Rex");
             s.Run("tap btn_weight");
             s.Shows("2 points", "2025-01-01 02:00");
             s.Run("tap btn_addweight", "type ent_weight abc", "tap btn_add");
@@ -188,9 +182,7 @@ namespace PetHealthManager.Tests
             using var s = new AppSession();
             var ann = s.Account("Ann", signIn: true);
             s.Pet(ann, "Rex", weights: 2);
-            s.Start().Shows("\"Rex\"");
-            s.Run("tap Rex");
-            s.Shows("== Rex");
+            s.Start().OpenPet("Rex");
             s.Run("tap btn_weight");
             s.Shows("2025-01-01 01:00", "2025-01-01 02:00");
             s.Run("swipe 2025-01-01 01:00");
@@ -204,11 +196,8 @@ namespace PetHealthManager.Tests
             using var s = new AppSession();
             var ann = s.Account("Ann", signIn: true);
             s.Pet(ann, "Rex");
-            s.Start().Shows("\"Rex\"");
-            s.Run("tap Rex");
-            s.Shows("== Rex");
+            s.Start().OpenPet("Rex");
             s.Run("tap btn_other", "tap btn_deletePet", "type ent_confirm rex", "tap btn_confirmDelete");
-            Thread.Sleep(300);
             Assert.Single(s.Store.Pets);
 
             s.Run("type ent_confirm Rex", "tap btn_confirmDelete");
