@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using PetHealthManager.ViewModels;
 
 namespace PetHealthManager.Commands
@@ -6,20 +5,13 @@ namespace PetHealthManager.Commands
     /// <summary>
     /// Shows the newest weights in the diagram.
     /// </summary>
-    public class ChangeDiagramLastCommand : ICommand
+    public class ChangeDiagramLastCommand : PetViewModelCommand
     {
-        private PetViewModel viewModel;
-
-        public event EventHandler? CanExecuteChanged;
-
-        public ChangeDiagramLastCommand(PetViewModel viewModel)
+        public ChangeDiagramLastCommand(PetViewModel viewModel) : base(viewModel)
         {
-            this.viewModel = viewModel;
         }
 
-        public bool CanExecute(object? parameter) => true;
-
-        public void Execute(object? parameter)
+        public override void Execute(object? parameter)
         {
             viewModel.UpdatePetWeightList(false);
         }

@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using PetHealthManager.ViewModels;
 
 namespace PetHealthManager.Commands
@@ -6,20 +5,13 @@ namespace PetHealthManager.Commands
     /// <summary>
     /// Shows every weight in the diagram.
     /// </summary>
-    public class ChangeDiagramTotalCommand : ICommand
+    public class ChangeDiagramTotalCommand : PetViewModelCommand
     {
-        private PetViewModel viewModel;
-
-        public event EventHandler? CanExecuteChanged;
-
-        public ChangeDiagramTotalCommand(PetViewModel viewModel)
+        public ChangeDiagramTotalCommand(PetViewModel viewModel) : base(viewModel)
         {
-            this.viewModel = viewModel;
         }
 
-        public bool CanExecute(object? parameter) => true;
-
-        public void Execute(object? parameter)
+        public override void Execute(object? parameter)
         {
             viewModel.UpdatePetWeightList(true);
         }

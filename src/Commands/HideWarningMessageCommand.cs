@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using PetHealthManager.ViewModels;
 
 namespace PetHealthManager.Commands
@@ -6,20 +5,13 @@ namespace PetHealthManager.Commands
     /// <summary>
     /// Hides the too-many-values warning.
     /// </summary>
-    public class HideWarningMessageCommand : ICommand
+    public class HideWarningMessageCommand : PetViewModelCommand
     {
-        private PetViewModel viewModel;
-
-        public event EventHandler? CanExecuteChanged;
-
-        public HideWarningMessageCommand(PetViewModel viewModel)
+        public HideWarningMessageCommand(PetViewModel viewModel) : base(viewModel)
         {
-            this.viewModel = viewModel;
         }
 
-        public bool CanExecute(object? parameter) => true;
-
-        public void Execute(object? parameter)
+        public override void Execute(object? parameter)
         {
             viewModel.ShowInfo = false;
         }

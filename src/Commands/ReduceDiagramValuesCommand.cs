@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using PetHealthManager.ViewModels;
 
 namespace PetHealthManager.Commands
@@ -6,20 +5,13 @@ namespace PetHealthManager.Commands
     /// <summary>
     /// Averages the diagram's points into fewer.
     /// </summary>
-    public class ReduceDiagramValuesCommand : ICommand
+    public class ReduceDiagramValuesCommand : PetViewModelCommand
     {
-        private PetViewModel viewModel;
-
-        public event EventHandler? CanExecuteChanged;
-
-        public ReduceDiagramValuesCommand(PetViewModel viewModel)
+        public ReduceDiagramValuesCommand(PetViewModel viewModel) : base(viewModel)
         {
-            this.viewModel = viewModel;
         }
 
-        public bool CanExecute(object? parameter) => true;
-
-        public void Execute(object? parameter)
+        public override void Execute(object? parameter)
         {
             viewModel.ReduceDiagramValues();
         }

@@ -10,10 +10,17 @@ namespace DeviceHost
             string? line;
             while ((line = Console.ReadLine()) != null)
             {
-                string answer = host.Run(line);
-                if (answer.Length > 0)
+                try
                 {
-                    Console.WriteLine(answer.TrimEnd('\n'));
+                    string answer = host.Run(line);
+                    if (answer.Length > 0)
+                    {
+                        Console.WriteLine(answer.TrimEnd('\n'));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("cannot run '" + line + "': " + ex.Message);
                 }
             }
             // The end of input ends the program once queued work is done.
