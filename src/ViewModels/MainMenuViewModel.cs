@@ -136,7 +136,7 @@ namespace PetHealthManager.ViewModels
             set
             {
                 observable = value;
-                OnPropertyChanged("Pets");
+                OnPropertyChanged(nameof(Observable));
             }
         }
         public string Name
