@@ -157,14 +157,8 @@ namespace DeviceHost
 
         private Page CurrentPage()
         {
-            Page page = window.Page!;
-            if (page is Shell shell)
-            {
-                var content = (IShellContentController)shell.CurrentItem.CurrentItem.CurrentItem;
-                Attach(content.GetOrCreateContent());
-                page = shell.CurrentPage;
-            }
-            return page.Navigation.ModalStack.LastOrDefault() ?? page;
+            Page page = window.Page is Shell shell ? shell.CurrentPage : window.Page!;
+            return page;
         }
 
         /// <summary>Gives a page a plain handler, as a platform renders it, so that alerts can show.</summary>
@@ -179,6 +173,7 @@ namespace DeviceHost
             page.Layout(new Rect(0, 0, 360, 640));
             if (page is Shell shell)
             {
+                // A Shell builds its first page when the platform renders it.
                 Attach(((IShellContentController)shell.CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent());
             }
         }

@@ -71,36 +71,8 @@ namespace DeviceHost
             return true;
         }
 
-        public IDispatcherTimer CreateTimer() => new LoopTimer(this);
+        public IDispatcherTimer CreateTimer() => throw new NotSupportedException("the app uses no dispatcher timer");
 
         public IDispatcher? GetForCurrentThread() => this;
-
-        private class LoopTimer : IDispatcherTimer
-        {
-            private readonly MainThreadLoop loop;
-            private Timer? timer;
-
-            public LoopTimer(MainThreadLoop loop) => this.loop = loop;
-
-            public TimeSpan Interval { get; set; }
-            public bool IsRepeating { get; set; } = true;
-            public bool IsRunning => timer != null;
-            public event EventHandler? Tick;
-
-            public void Start()
-            {
-                timer ??= new Timer(_ => loop.Dispatch(() =>
-                {
-                    if (!IsRepeating) Stop();
-                    Tick?.Invoke(this, EventArgs.Empty);
-                }), null, Interval, IsRepeating ? Interval : Timeout.InfiniteTimeSpan);
-            }
-
-            public void Stop()
-            {
-                timer?.Dispose();
-                timer = null;
-            }
-        }
     }
 }

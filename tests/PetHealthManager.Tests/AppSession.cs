@@ -96,6 +96,8 @@ namespace PetHealthManager.Tests
         {
             string screen = "";
             Until(() => texts.All((screen = Device.Show()).Contains));
+            // Work on the main thread that threw is printed, not raised: it fails the job here.
+            Assert.DoesNotContain("EXCEPTION", Output);
             return screen;
         }
 
