@@ -194,7 +194,7 @@ namespace PetHealthManager.ViewModels
                 UpdateDiagram();
             }
             // Runs even when loading failed; any value other than "f" picks the second glyph.
-            Gender = Pet.Details.Gender == "f" ? "\uF221" : "\uF222";
+            Gender = Pet.Details?.Gender == "f" ? "\uF221" : "\uF222";
             IsLoading = false;
         }
 
@@ -227,7 +227,7 @@ namespace PetHealthManager.ViewModels
             if( sCount > 0)
             {
                 int weightSum = (int)( sValue / sCount );
-                values.Add(new DiaValue { Value = weightSum });
+                values.Add(new DiaValue { Value = weightSum, DateTime = Pet.WeightDetails.Last().Date });
             }
 
             reduceSteps += 2;

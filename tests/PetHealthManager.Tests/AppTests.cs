@@ -130,6 +130,14 @@ namespace PetHealthManager.Tests
             s.Pet(ann, "Rex", gender: "f");
             s.Start().OpenPet("Rex");
             s.Shows("Label \"3\"", DateTime.Today.AddYears(-3).AddDays(-1).ToString("yyyy-MM-dd"), "\uF221");
+
+            // A pet removed since home loaded opens without details and without a crash.
+            s.Pet(ann, "Mia");
+            s.Run("back", "tap rv");
+            s.Shows("\"Mia\"");
+            s.Store.Pets.RemoveAll(p => p.Name == "Mia");
+            s.Run("tap Mia");
+            s.Shows("\uF222");
         }
 
         [Fact]
