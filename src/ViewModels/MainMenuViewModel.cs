@@ -40,13 +40,12 @@ namespace PetHealthManager.ViewModels
             Task.Run(async () =>
             {
                 EndpointHandler endpointHandler = new EndpointHandler();
-                var t = await endpointHandler.GetTotalInformation();
-                var m = t;
+                var total = await endpointHandler.GetTotalInformation();
                 try
                 {
                     // Status 0 means the data arrived, 2 means the token expired, and any other
                     // value shows a generic error.
-                    if (m.Item1 == 0)
+                    if (total.result == 0)
                     {
                         MainThread.BeginInvokeOnMainThread(delegate
                         {
@@ -56,29 +55,29 @@ namespace PetHealthManager.ViewModels
                             Observable.Clear();
                             Invites.Clear();
                             
-                            if (m.Item2.Animals != null)
+                            if (total.infos.Animals != null)
                             {
-                                foreach (AnimalClass x in m.Item2.Animals)
+                                foreach (AnimalClass animal in total.infos.Animals)
                                 {
                                     // Update runs before Add, so the view never shows an item that
                                     // has not been updated.
-                                    x.Update();
-                                    Observable.Add(x);
+                                    animal.Update();
+                                    Observable.Add(animal);
                                 }
                             }
 
-                            if (m.Item2.Invites != null)
+                            if (total.infos.Invites != null)
                             {
-                                foreach (Invites d in m.Item2.Invites)
+                                foreach (Invites invite in total.infos.Invites)
                                 { 
-                                    Invites.Add(d);
+                                    Invites.Add(invite);
                                 }
-                            } return;
+                            }
                         });
                         return;
                     }
 
-                    if (m.Item1 == 2)
+                    if (total.result == 2)
                     {
                         MainThread.BeginInvokeOnMainThread(async delegate
                         {
