@@ -186,11 +186,11 @@ namespace PetHealthManager.ViewModels
         private async void GetPetData(string petid, DiagramLinear dia)
         {
             EndpointHandler handler = new EndpointHandler();
-            (bool working, Pet _pet) = await handler.GetPet(petid);
-            if (working)
+            (bool success, Pet loadedPet) = await handler.GetPet(petid);
+            if (success)
             {
-                _pet.Details.Update();
-                Pet = _pet;
+                loadedPet.Details.Update();
+                Pet = loadedPet;
                 UpdateDiagram();
             }
             // Runs even when loading failed; any value other than "f" picks the second glyph.
@@ -207,27 +207,27 @@ namespace PetHealthManager.ViewModels
         public void ReduceDiagramValues()
         {
             List<DiaValue> values = new List<DiaValue>();
-            int sCount = 0;
-            double sValue = 0;
+            int groupCount = 0;
+            double groupSum = 0;
             if (Pet.WeightDetails == null) return;
             foreach (WeightConverted w in Pet.WeightDetails)
             {
-                sValue += w.Weight;
-                sCount++;
+                groupSum += w.Weight;
+                groupCount++;
                 // The point takes the date of the last reading in its group.
-                if (sCount == reduceSteps)
+                if (groupCount == reduceSteps)
                 {
-                    int weightSum = (int)(sValue / sCount);
-                    values.Add(new DiaValue { Value = weightSum, DateTime = w.Date });
-                    sCount = 0;
-                    sValue = 0;
+                    int groupAverage = (int)(groupSum / groupCount);
+                    values.Add(new DiaValue { Value = groupAverage, DateTime = w.Date });
+                    groupCount = 0;
+                    groupSum = 0;
                 }
             }
             //Add non complete values
-            if( sCount > 0)
+            if( groupCount > 0)
             {
-                int weightSum = (int)( sValue / sCount );
-                values.Add(new DiaValue { Value = weightSum, DateTime = Pet.WeightDetails.Last().Date });
+                int groupAverage = (int)( groupSum / groupCount );
+                values.Add(new DiaValue { Value = groupAverage, DateTime = Pet.WeightDetails.Last().Date });
             }
 
             reduceSteps += 2;
@@ -274,11 +274,7 @@ namespace PetHealthManager.ViewModels
 
                         // Read only after UpdateDiagram so the labels match the values just
                         // plotted.
-                        var minmax = diagram.GetMinMaxInt();
-                        int maxLabel = minmax.Item1;
-                        int minLabel = minmax.Item2;
-                        Min = minLabel;
-                        Max = maxLabel;
+                        (Max, Min) = diagram.GetMinMaxInt();
                     });
                 }
 
