@@ -106,7 +106,7 @@ namespace PetHealthManager.Classes
                 var values = new Dictionary<string, string>()
                 {
                     { "user", Preferences.Get("user", id) },
-                    { "token", Preferences.Get("token", token) },
+                    { "token", token },
                     { "name", name },
                     { "spec", species },
                     { "birth", birthdate.ToString("yyyy-MM-dd") },
