@@ -96,7 +96,7 @@ namespace PetHealthManager.Tests
         {
             string screen = "";
             Until(() => texts.All((screen = Device.Show()).Contains));
-            // Work on the main thread that threw is printed, not raised: it fails the job here.
+            // Work on the main thread that threw is printed, not raised: it fails the test here.
             Assert.DoesNotContain("EXCEPTION", Output);
             return screen;
         }

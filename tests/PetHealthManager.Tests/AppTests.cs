@@ -5,7 +5,7 @@ using Xunit;
 namespace PetHealthManager.Tests
 {
     /// <summary>
-    /// The jobs of shared/JOBS.md, each driven through the device stand-in against the pet service
+    /// What the app does, each task driven through the device stand-in against the pet service
     /// stand-in.
     /// </summary>
     public class AppTests
