@@ -76,8 +76,7 @@ namespace PetHealthManager.Tests
             // The account signs in again elsewhere, which gives it a new token.
             ann.Token = "signed-in-elsewhere";
             s.Start().Shows("== Login");
-            Assert.Contains("ALERT Could not load: Token expired", s.Output);
-            Assert.DoesNotContain("token", s.Preferences);
+            AppSession.Until(() => s.Output.Contains("ALERT Could not load: Token expired") && !s.Preferences.Contains("token"));
         }
 
         [Fact]
@@ -116,7 +115,7 @@ namespace PetHealthManager.Tests
             s.Start().Shows("Invite from Cat", "Invite from Ann");
             s.Run("tap ✕");
             AppSession.Until(() => s.Store.Invites.Count == 1);
-            Assert.DoesNotContain("Invite from Cat", s.Shows("Invite from Ann"));
+            AppSession.Until(() => !s.Shows("Invite from Ann").Contains("Invite from Cat"));
             s.Run("tap btn_accept");
             Assert.DoesNotContain("Invite from", s.Shows("\"Rex\""));
             Assert.Empty(s.Store.Invites);
